@@ -137,7 +137,7 @@ namespace IXVEVO.Landarex.Host.Scheduler
                 if (args != null && args.Count() > 0)
                 {
                     //get the window handle of the receiver window
-                    int className = FindWindow(null, ReceiverWindowName);
+                    int windowHandle = FindWindow(null, ReceiverWindowName);
                     //Trim the first argument to get the data to send.
                     string BufferString = args[0].Trim();
                     logger?.WriteLog(EventLevel.Informational, "Scheduler::Main - Message to be send : " + BufferString);
@@ -150,7 +150,7 @@ namespace IXVEVO.Landarex.Host.Scheduler
                     cpydata.cbData = BufferCount + 1;
                     int result = -1;
                     //Send the message to the window
-                    result = SendMessage(className, WM_COPYDATA, 0, ref cpydata);
+                    result = SendMessage(windowHandle, WM_COPYDATA, 0, ref cpydata);
                     logger?.WriteLog(EventLevel.Informational, $"Scheduler::Main - Successfully send the message to window : {ReceiverWindowName}, Return val : {result}");
                     Thread.Sleep(5000);
                 }

@@ -148,9 +148,8 @@ namespace IXVEVO.Landarex.Host.Scheduler
                     cpydata.dwData = (IntPtr)100;
                     cpydata.lpData = BufferString;
                     cpydata.cbData = BufferCount + 1;
-                    int result = -1;
                     //Send the message to the window
-                    result = SendMessage(windowHandle, WM_COPYDATA, 0, ref cpydata);
+                    int result = SendMessage(windowHandle, WM_COPYDATA, 0, ref cpydata);
                     logger?.WriteLog(EventLevel.Informational, $"Scheduler::Main - Successfully send the message to window : {ReceiverWindowName}, Return val : {result}");
                     Thread.Sleep(5000);
                 }
